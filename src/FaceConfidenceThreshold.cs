@@ -1,0 +1,13 @@
+namespace Tordavia.FCM.FaceDetection
+{
+    /// <summary>
+    /// The levels are ordered from least to most strict.
+    /// </summary>
+    public enum FaceConfidenceThreshold
+    {
+        VeryLow,
+        Low,
+        Medium,
+        High
+    }
+}
