@@ -105,7 +105,7 @@ namespace Tordavia.FCM.FaceDetection
                     null,
                     "",
                     imageError,
-                    crop,
+                    false,
                     null,
                     _outputImageQuality);
             }
@@ -119,7 +119,7 @@ namespace Tordavia.FCM.FaceDetection
                     null,
                     "",
                     ErrorCode.NoFace,
-                    crop,
+                    false,
                     null,
                     _outputImageQuality);
             }
@@ -148,6 +148,7 @@ namespace Tordavia.FCM.FaceDetection
             var validationError = ValidateFaces(validationArgs);
             if (validationError != null)
             {
+                // Nothing is cropped yet: the result image is the whole frame.
                 return new FaceDetectorResult(
                     image,
                     image,
@@ -155,7 +156,7 @@ namespace Tordavia.FCM.FaceDetection
                     otherFaces,
                     "",
                     validationError,
-                    crop,
+                    false,
                     faceArea,
                     _outputImageQuality);
             }

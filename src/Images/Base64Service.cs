@@ -1,4 +1,3 @@
-using Tordavia.FCM.FaceDetection.Images.Interfaces;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

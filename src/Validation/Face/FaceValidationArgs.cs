@@ -13,7 +13,7 @@ namespace Tordavia.FCM.FaceDetection.Validation.Face
         public Rectangle ResultFaceArea { get; set; }
         public BBox ResultFaceBBox { get; set; }
         public IEnumerable<BBox> OtherFaces { get; set; }
-        public Image Image { get; set; }
-        public Image FaceImage { get; set; }
+        public System.Drawing.Image Image { get; set; }
+        public System.Drawing.Image FaceImage { get; set; }
     }
 }
