@@ -131,7 +131,8 @@ namespace Tordavia.FCM.FaceDetection
             // Without cropping the whole image is the face area, so the multi-face check then
             // tests overlap with the whole image.
             var faceArea = crop ? _croppingService.SelectFaceArea(image, resultFace.Rectangle) : new Rectangle(0, 0, image.Width, image.Height);
-            // The tight face crop is used only by the brightness check.
+            // The tight face crop is used only by the brightness check, and is disposed once the
+            // face checks have run.
             var faceImage = _croppingService.Crop(image, resultFace.Rectangle);
 
             // Deferred query; it is enumerated again by each validator that reads it.
@@ -146,6 +147,7 @@ namespace Tordavia.FCM.FaceDetection
             };
 
             var validationError = ValidateFaces(validationArgs);
+            faceImage.Dispose();
             if (validationError != null)
             {
                 // Nothing is cropped yet: the result image is the whole frame.

@@ -62,8 +62,10 @@ namespace Tordavia.FCM.FaceDetection.Drawing
             bool mirrorDebugText)
         {
             // The pen width is centred on the rectangle edge, so half of it falls outside the box.
-            var pen = new Pen(debugInfoColor, _bboxRectangleWidth);
-            graphics.DrawRectangle(pen, bbox.Rectangle);
+            using (var pen = new Pen(debugInfoColor, _bboxRectangleWidth))
+            {
+                graphics.DrawRectangle(pen, bbox.Rectangle);
+            }
             
             if (writeDebugText)
             {
@@ -118,9 +120,11 @@ namespace Tordavia.FCM.FaceDetection.Drawing
             try
             {
                 graphics.Transform = newTransform;
-                var debugTextFont = new Font(_debugTextFontFamily, _debugTextFontSize);
-                var debugTextBrush = new SolidBrush(debugInfoColor);
-                graphics.DrawString(text, debugTextFont, debugTextBrush, bbox.X + _debugTextMargin, topMargin);
+                using (var debugTextFont = new Font(_debugTextFontFamily, _debugTextFontSize))
+                using (var debugTextBrush = new SolidBrush(debugInfoColor))
+                {
+                    graphics.DrawString(text, debugTextFont, debugTextBrush, bbox.X + _debugTextMargin, topMargin);
+                }
             }
             finally
             {

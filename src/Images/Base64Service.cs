@@ -26,7 +26,7 @@ namespace Tordavia.FCM.FaceDetection.Images
         public string Encode(Image image, ImageQuality quality)
         {
             var encoder = GetEncoder(ImageFormat.JPEG);
-            var encoderParameters = GetEncoderParameters(ImageFormat.JPEG, quality);
+            using (var encoderParameters = GetEncoderParameters(ImageFormat.JPEG, quality))
             using (var ms = new MemoryStream())
             {
                 image.Save(ms, encoder, encoderParameters);

@@ -29,7 +29,11 @@ namespace Tordavia.FCM.FaceDetection.Onnx
         {
             // Conversion and resizing run on the caller's thread; only inference runs inside
             // Task.Run.
-            var src = new Bitmap(imageData).ToMat();
+            Mat src;
+            using (var bitmap = new Bitmap(imageData))
+            {
+                src = bitmap.ToMat();
+            }
 
             var inputImage = ProcessMat(_settings.ModelInputImageWidth, _settings.ModelInputImageHeight, src);
 
@@ -73,7 +77,8 @@ namespace Tordavia.FCM.FaceDetection.Onnx
         {
             ModelInput modelInput = new ModelInput(targetWidth, targetHeight, src.Width, src.Height);
 
-            // When no resize is needed, the using block disposes src itself.
+            // Both src and the resized copy are disposed; when no resize is needed they are the same Mat.
+            using (src)
             using (var resized = NeedsResizing(targetWidth, targetHeight, src) ? src.Resize(new OpenCvSharp.Size(targetWidth, targetHeight), interpolation: InterpolationFlags.Linear) : src)
             {
                 for (int y = 0; y < resized.Height; y++)

@@ -65,7 +65,7 @@ namespace Tordavia.FCM.FaceDetection.Result
 
         /// <summary>
         /// Saves JPEG at the configured quality. With debugInfo, the saved image is a new drawing,
-        /// not the stored Image.
+        /// not the stored Image, and is disposed once saved.
         /// </summary>
         public void SaveResultImage(string filename, bool debugInfo = false, bool debugText = false)
         {
@@ -74,7 +74,14 @@ namespace Tordavia.FCM.FaceDetection.Result
             {
                 imageToSave = DrawResultFace(text: debugText);
             }
-            imageToSave.Save(filename, ImageFormatEncoder, ImageEncoderParameters);
+            using (var encoderParameters = ImageEncoderParameters)
+            {
+                imageToSave.Save(filename, ImageFormatEncoder, encoderParameters);
+            }
+            if (debugInfo)
+            {
+                imageToSave.Dispose();
+            }
         }
 
         public Image DrawResultFace(bool text = false, bool mirror = false)

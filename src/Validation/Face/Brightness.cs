@@ -22,9 +22,13 @@ namespace Tordavia.FCM.FaceDetection.Validation.Face
 
         public ErrorCode? Validate(FaceValidationArgs args)
         {
-            var mat = BitmapConverter.ToMat(new Bitmap(args.FaceImage));
-            // Mean() is computed three times; its channels 0 to 2 are averaged without weighting.
-            var brightness = (mat.Mean()[0] + mat.Mean()[1] + mat.Mean()[2]) / 3; 
+            double brightness;
+            using (var bitmap = new Bitmap(args.FaceImage))
+            using (var mat = BitmapConverter.ToMat(bitmap))
+            {
+                // Mean() is computed three times; its channels 0 to 2 are averaged without weighting.
+                brightness = (mat.Mean()[0] + mat.Mean()[1] + mat.Mean()[2]) / 3; 
+            }
             if (brightness <= _lowThreshold)
             {
                 return ErrorCode.BrightnessTooLow;

@@ -18,12 +18,16 @@ namespace Tordavia.FCM.FaceDetection.Validation.Image
 
         public ErrorCode? Validate(System.Drawing.Image image)
         {
-            var mat = BitmapConverter.ToMat(new Bitmap(image));
-            var destination = new Mat();
-            // Channel 1 of the HSV result is saturation; grayscale pixels have saturation near
-            // zero whichever channel order is used.
-            Cv2.CvtColor(mat, destination, ColorConversionCodes.RGB2HSV);
-            var mean = destination.Mean().Val1;
+            double mean;
+            using (var bitmap = new Bitmap(image))
+            using (var mat = BitmapConverter.ToMat(bitmap))
+            using (var destination = new Mat())
+            {
+                // Channel 1 of the HSV result is saturation; grayscale pixels have saturation near
+                // zero whichever channel order is used.
+                Cv2.CvtColor(mat, destination, ColorConversionCodes.RGB2HSV);
+                mean = destination.Mean().Val1;
+            }
             if (mean < _threshold)
             {
                 return ErrorCode.GrayScale;
