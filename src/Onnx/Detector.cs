@@ -43,7 +43,7 @@ namespace Tordavia.FCM.FaceDetection.Onnx
 
         private IEnumerable<BBox> GetPredictions(ModelInput input, float probabilityThreshold, float iouThreshold, CancellationToken cancellationToken = default)
         {
-            IEnumerable<BBox> result = new List<BBox>();
+            IEnumerable<BBox> result;
 
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -160,7 +160,7 @@ namespace Tordavia.FCM.FaceDetection.Onnx
             List<int> indexesToExcludeFromResult = new List<int>();
             // A box can only suppress boxes ranked below it, so two boxes with equal score and
             // area never remove each other.
-            var overlappingBoxes = allOthers.Where(x => (float)x.Prob < (float)topBox.Prob || (float)x.Prob == (float)topBox.Prob && (float)x.Area < (float)topBox.Area);
+            var overlappingBoxes = allOthers.Where(x => x.Prob < topBox.Prob || x.Prob == topBox.Prob && x.Area < topBox.Area);
             foreach (var overlapper in overlappingBoxes)
             {
                 if (IntersectionOverUnion(topBox, overlapper) > iouThreshold)
