@@ -88,8 +88,8 @@ namespace Tordavia.FCM.FaceDetection.Result
         {
             // The box must match the image it is drawn on: the result image needs the shifted box
             // when cropped.
-            var faceAux = _cropped ? CropMainBBox : MainBBox;
-            return Debug.DrawFaces(Image, faceAux, null, text, mirror);
+            var faceBox = _cropped ? CropMainBBox : MainBBox;
+            return Debug.DrawFaces(Image, faceBox, null, text, mirror);
         }
 
         public Image DrawFaces(bool text = false, bool mirror = false)

@@ -20,12 +20,12 @@ namespace Tordavia.FCM.FaceDetection.Validation.Face
             var bboxArea = (float)args.ResultFaceBBox.Width * args.ResultFaceBBox.Height;
             // Float math keeps large products from overflowing int.
             var imageArea = (float)args.Image.Width * args.Image.Height;
-            var realtiveSize = bboxArea / imageArea;
-            if (realtiveSize < _minBBoxRelativeSize)
+            var relativeSize = bboxArea / imageArea;
+            if (relativeSize < _minBBoxRelativeSize)
             {
                 return ErrorCode.FaceTooSmall;
             }
-            if (realtiveSize > _maxBBoxRelativeSize)
+            if (relativeSize > _maxBBoxRelativeSize)
             {
                 return ErrorCode.FaceTooBig;
             }

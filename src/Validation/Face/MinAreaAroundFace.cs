@@ -23,11 +23,11 @@ namespace Tordavia.FCM.FaceDetection.Validation.Face
             var imageArea = new Rectangle(0, 0, image.Width, image.Height);
             // For a 200 by 150 face and 0.15 the margin is 30 pixels on each side, giving a 260 by
             // 210 box.
-            int minRelativeAreaAroundFace =
+            int marginAroundFace =
                 (int)Math.Round(
                     (resultFaceBBox.Width > resultFaceBBox.Height ? resultFaceBBox.Width : resultFaceBBox.Height) * _minRelativeAreaAroundFace,
                     MidpointRounding.AwayFromZero);
-            var bboxWithMargin = Rectangle.Inflate(resultFaceBBox.Rectangle, minRelativeAreaAroundFace, minRelativeAreaAroundFace);
+            var bboxWithMargin = Rectangle.Inflate(resultFaceBBox.Rectangle, marginAroundFace, marginAroundFace);
             if (!imageArea.Contains(bboxWithMargin))
             {
                 return ErrorCode.NoAreaAroundFace;
