@@ -3,8 +3,8 @@ using Tordavia.FCM.FaceDetection.Images;
 namespace Tordavia.FCM.FaceDetection
 {
     /// <summary>
-    /// Default settings used when no config is passed to the factory. Validate() is declared on
-    /// IConfig, not shown here.
+    /// Default settings used when no config is passed to the factory. Validate() is the
+    /// ConfigExtension extension method on IConfig, not shown here.
     /// </summary>
     public class DefaultConfig : IConfig
     {

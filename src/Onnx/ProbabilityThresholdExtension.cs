@@ -4,7 +4,7 @@ namespace Tordavia.FCM.FaceDetection.Onnx
     {
         /// <summary>
         /// Maps a confidence level to a model score cutoff; detections must exceed it strictly. Any
-        /// value not listed, including Normal levels, gets 0.95.
+        /// value not listed, including Medium, gets 0.95.
         /// </summary>
         internal static float Value(this FaceConfidenceThreshold threshold)
         {
